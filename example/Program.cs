@@ -9,7 +9,6 @@ LoopbackUsbSerialPort port = new LoopbackUsbSerialPort();
 
 using (SuperBeanPacketProcessor processor = new SuperBeanPacketProcessor(port))
 {
-     // The events pass a live buffer, so each handler copies the payload with ToArray.
      processor.PacketSentEvent += (sender, e) => Console.WriteLine("sent:     " + Convert.ToHexString(e.packet.ToArray()));
      processor.PacketReceivedEvent += (sender, e) => Console.WriteLine("received: " + Convert.ToHexString(e.packet.ToArray()));
      processor.DeviceRemovedEvent += (sender, e) => Console.WriteLine("device removed");

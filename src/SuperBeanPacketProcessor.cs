@@ -109,9 +109,9 @@ namespace SuperBeanPacketLayer
 
                     if (packetCRC == crc)
                     {
-                         // The event gets the live buffer, which is cleared right after the
-                         // handlers return, so a handler must copy it to keep it.
-                         this.PacketReceivedEvent.Raise(this, new SuperBeanPacketEventArgs(this.receivedData));
+                         // The event gets a copy, as the buffer is cleared right after the
+                         // handlers return.
+                         this.PacketReceivedEvent.Raise(this, new SuperBeanPacketEventArgs(this.receivedData.ToArray()));
                     }
                }
                catch { }
@@ -157,7 +157,7 @@ namespace SuperBeanPacketLayer
                     // shorter than two bytes throws here.
                     this.sentData.RemoveRange(length - 2, 2); // discard CRC bytes
 
-                    this.PacketSentEvent.Raise(this, new SuperBeanPacketEventArgs(this.sentData));
+                    this.PacketSentEvent.Raise(this, new SuperBeanPacketEventArgs(this.sentData.ToArray()));
 
                     this.sentData.Clear();
 

@@ -14,14 +14,15 @@ namespace SuperBeanPacketLayer.Tests
 
           private readonly LoopbackUsbSerialPort port = new LoopbackUsbSerialPort();
           private readonly SuperBeanPacketProcessor processor;
-          private readonly List<Byte[]> sent = new List<Byte[]>();
-          private readonly List<Byte[]> received = new List<Byte[]>();
+          private readonly List<IEnumerable<Byte>> sent = new List<IEnumerable<Byte>>();
+          private readonly List<IEnumerable<Byte>> received = new List<IEnumerable<Byte>>();
 
           public SuperBeanPacketProcessorTests()
           {
                this.processor = new SuperBeanPacketProcessor(this.port);
-               this.processor.PacketSentEvent += (sender, e) => this.sent.Add(e.packet.ToArray());
-               this.processor.PacketReceivedEvent += (sender, e) => this.received.Add(e.packet.ToArray());
+               // The handlers keep each packet as raised, without a copy.
+               this.processor.PacketSentEvent += (sender, e) => this.sent.Add(e.packet);
+               this.processor.PacketReceivedEvent += (sender, e) => this.received.Add(e.packet);
           }
 
           [Fact]
