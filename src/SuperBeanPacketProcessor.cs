@@ -21,8 +21,8 @@ namespace SuperBeanPacketLayer
 
           private delegate void ProcessByteState(Byte dataByte);
 
-          private SuperBeanPacketProcessor.ProcessByteState receiveState;
-          private SuperBeanPacketProcessor.ProcessByteState sentState;
+          private ProcessByteState receiveState;
+          private ProcessByteState sentState;
           private List<Byte> receivedData = new List<Byte>();
           private List<Byte> sentData = new List<Byte>();
 
@@ -32,8 +32,8 @@ namespace SuperBeanPacketLayer
           {
                this.serialPort = serialPort;
 
-               this.serialPort.DataReceivedEvent += new EventHandler<UsbSerialPortReceiveEventArgs>(this.OnDataReceived);
-               this.serialPort.DataSentEvent += new EventHandler<UsbSerialPortSendEventArgs>(this.OnDataSent);
+               this.serialPort.DataReceivedEvent += this.OnDataReceived;
+               this.serialPort.DataSentEvent += this.OnDataSent;
                this.serialPort.DeviceRemovedEvent += (sender, args) => DeviceRemovedEvent.Raise(this);
 
                receiveState = this.ReceiveState_LookForPacket;
