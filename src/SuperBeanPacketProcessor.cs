@@ -99,7 +99,7 @@ namespace SuperBeanPacketLayer
 
                     // The last two bytes hold the checksum, high byte first; for example 0x12 then
                     // 0x34 gives 0x1234.
-                    UInt16 packetCRC = (UInt16)(((UInt16)(this.receivedData.ToArray()[length - 2] << 8) & 0xff00) + ((UInt16)(this.receivedData.ToArray()[length - 1]) & 0x00ff));
+                    UInt16 packetCRC = (UInt16)((this.receivedData[length - 2] << 8) + this.receivedData[length - 1]);
 
                     // The checksum is computed over the payload only, so these bytes must be
                     // removed before it is checked.
