@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UsbSerialPort;
 using Gea3Packets;
 using Utilities;
@@ -123,7 +124,7 @@ namespace SuperBeanPacketLayer
 
                // Waits without a timeout until a chunk is available; chunks are decoded in the
                // order they are taken.
-               if (args.bytesReceived.TryTake(out data, -1))
+               if (args.bytesReceived.TryTake(out data, Timeout.Infinite))
                {
                     foreach (var dataByte in data)
                     {
